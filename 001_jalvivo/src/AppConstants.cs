@@ -20,9 +20,12 @@ namespace jalvivo
         public static readonly string dbPath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.ApplicationData).Replace("/.config", "");
         public static readonly string dbName = "jalvivocipher.db3";
         public static readonly string dbPassword = "<DB_PASSWORD>";
-        public static readonly string baseURI = "https://api.telemetry.example/";
+        public static string baseURI = "https://api.telemetry.example/";
         public static readonly string apiVersion = "2.0";
         public static string ContentAPIUrl = "https://content.telemetry.example";
+        public static string DVLAUrl = "https://driver-vehicle-licensing.api.gov.uk/vehicle-enquiry/v1/vehicles";
+        public static string NewsPageUrl = "https://news-static.example/staticpages/fluxnews.html";
+        public static string RSSFeedUrl = "https://www.insurer.example/learner-drivers/feed/";
         public static readonly string androidSenderId = "<ANDROID_SENDER_ID>";
         public static readonly string shouldUpgradeHTTPResponse = "302";
         public static readonly string mustUpgradeHTTPResponse = "303";

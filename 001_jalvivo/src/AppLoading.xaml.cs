@@ -3,7 +3,6 @@ using Xamarin.Forms.Xaml;
 
 namespace jalvivo
 {
-	[XamlFilePath("Views/AppLoading.xaml")]
 	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class AppLoading : ContentPage
 	{

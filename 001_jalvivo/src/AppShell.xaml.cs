@@ -274,7 +274,7 @@ namespace jalvivo
         {
             base.OnAppearing();
             MessagingCenter.Subscribe<object, string>(this, "NotificationRecieved", onMessageReceived);
-
+            RequestPushToken();
         }
 
 
@@ -291,7 +291,7 @@ namespace jalvivo
                     AppCenter.SetUserId(App.User.Token);
                 }
 
-                Shell.Current.CurrentItem = new Home();
+                CurrentItem = MenuItems["welcome"];
 
 
                 if (App.User.isAuthenticated && App.User.Status == "ready") 
@@ -317,7 +317,7 @@ namespace jalvivo
 
 
                 ReferService svc = new ReferService();
-                Tuple<FriendViewModel, APIErrorModel> result = await svc.GetFriends(true);
+                var result = await svc.GetFriends(true, false);
 
                 if(result.Item1.IsQualified)
                 {
@@ -408,6 +408,7 @@ namespace jalvivo
                 {
                     App.AppViewModel.LoadMessages();
                 }
+                await ResetBadge();
             });
             
         }

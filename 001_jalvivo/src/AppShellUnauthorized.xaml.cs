@@ -10,7 +10,6 @@ using Xamarin.Forms.Internals;
 
 namespace jalvivo
 {
-    [XamlFilePath("AppShellUnauthorized.xaml")]
     public partial class AppShellUnauthorized : Xamarin.Forms.Shell, IFluxShell
     {
         public Dictionary<string, Type> Routes { get { return routes; } }
@@ -95,7 +94,8 @@ namespace jalvivo
                             ContentTemplate = new DataTemplate(typeof(DebugAPIPage)),
                             Route="debugapi",
                             IsTabStop=false,
-                            Title="Debug API Log"
+                            Title="Debug API Log",
+                            ClassId="ionicon"
                         }
                     }
 

@@ -37,4 +37,11 @@ namespace jalvivo.Annotations
 	[AttributeUsage(AttributeTargets.Delegate | AttributeTargets.Field | AttributeTargets.Method |
 	                AttributeTargets.Parameter | AttributeTargets.Property)]
 	public sealed class ItemNotNullAttribute : Attribute { }
+
+	/// <summary>
+	/// Indicates that the method raises property change notification for the property named by
+	/// its caller-supplied name.
+	/// </summary>
+	[AttributeUsage(AttributeTargets.Method)]
+	public sealed class NotifyPropertyChangedInvocatorAttribute : Attribute { }
 }

@@ -9,5 +9,6 @@ namespace jalvivo.Interfaces
         /// succeeded.
         /// </summary>
         Task<bool> registerWithFluxServer(object token, string tags);
+        Task SetBadgeCount(int count);
     }
 }

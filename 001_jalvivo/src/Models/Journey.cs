@@ -4,7 +4,6 @@ using SQLite;
 using Xamarin.Forms;
 using System.Dynamic;
 using jalvivo.Services;
-using jalvivo.Extensions;
 
 namespace jalvivo.Models
 {

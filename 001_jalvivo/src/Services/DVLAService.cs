@@ -38,7 +38,7 @@ namespace jalvivo.Services
             string json = (string.Format("{{\"registrationNumber\": \"{0}\"}}", App.User.RegistrationNumber));
 
 
-            var apiResponse = await ExternalAPICall(@"https://driver-vehicle-licensing.api.gov.uk/vehicle-enquiry/v1/vehicles", "DVLA", json, "YOUR_DVLA_API_KEY");
+            var apiResponse = await ExternalAPICall(AppConstants.DVLAUrl, "DVLA", json, "YOUR_DVLA_API_KEY");
             if (apiResponse.ResponseCode == "200")
             {
                 DVLAInfo dVLAInfo = JsonConvert.DeserializeObject<DVLAInfo>(apiResponse.Response);

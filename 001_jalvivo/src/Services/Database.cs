@@ -26,10 +26,12 @@ namespace jalvivo.Services
             _dbName = dbName;
             _dbPassword = dbPassword;
 
-            // The constructor does not wait for setup to finish, so callers can reach the
-            // accessors while the connection is still being created.
-            _ = SetupDB();
+            // The constructor does not wait for setup to finish; callers that must not reach the
+            // accessors before the connection exists await Setup.
+            Setup = SetupDB();
         }
+
+        public Task Setup { get; }
 
         /// <summary>
         /// Makes up to five connection attempts, with a one-second pause before each of the last

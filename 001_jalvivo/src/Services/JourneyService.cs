@@ -51,7 +51,7 @@ namespace jalvivo.Services
             return false;
         }
 
-        public async Task<(List<Journey> journeys,DateTime lastCheck)> GetJourneys(bool forceApi)
+        public async Task<(List<Journey> journeys,DateTime lastRefreshDate)> GetJourneys(bool forceApi)
         {
             LastAPICheck lastCheck = await App.Database.GetAPICheck("journeys");
 

@@ -56,7 +56,7 @@ namespace jalvivo.Services
             return false;
         }
 
-        public async Task<(List<Mileage> mileages, DateTime lastCheck)> GetMilages(bool forceApi)
+        public async Task<(List<Mileage> milage, DateTime lastRefreshDate)> GetMilages(bool forceApi)
         {
             LastAPICheck lastCheck = await App.Database.GetAPICheck("mileages");
 

@@ -5,7 +5,7 @@ using System.Threading.Tasks;
 namespace jalvivo.Services {
     public class MockAuthService : IAuthService {
 
-        public Task<(bool success,APIResponse error)> Register(string surname, string email, string reg, bool isPolicyHolder)
+        public Task<(bool retVal,APIResponse response)> Register(string surname, string email, string reg, bool isPolicyHolder)
         {
             // A "200" response with a null body is paired with success.
             var error = new APIResponse("200",null);
@@ -13,7 +13,7 @@ namespace jalvivo.Services {
             return Task.FromResult((true, error));
         }
 
-        public Task<(bool success, APIResponse error)> RegisterFinal(string verificationCode) 
+        public Task<(bool retVal, APIResponse response)> RegisterFinal(string verificationCode) 
         {
            throw new NotSupportedException();
         }

@@ -9,7 +9,7 @@ namespace jalvivo.Services
         /// <summary>
         /// Always reports a level of "65" checked just now, whatever forceApi is.
         /// </summary>
-        public Task<(string batteryLevel, DateTime lastBatteryCheck)> GetBatteryLevel(bool forceApi)
+        public Task<(string batteryLevel, DateTime lastRefreshDate)> GetBatteryLevel(bool forceApi)
         {
             return Task.FromResult((65.ToString(),DateTime.Now));
         }

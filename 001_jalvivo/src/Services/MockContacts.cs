@@ -11,7 +11,7 @@ namespace jalvivo.Services {
         /// <summary>
         /// Returns an empty contacts response stamped as checked now, and ignores forceApi.
         /// </summary>
-        public async Task<(ContactsResponse contacts , DateTime lastCheck)> GetContacts(bool forceApi)
+        public async Task<(ContactsResponse contacts , DateTime lastRefreshDate)> GetContacts(bool forceApi)
         {
             var contacts = new ContactsResponse();
 

@@ -16,7 +16,7 @@ namespace jalvivo.Services
         /// consumers tested only against this source never exercise their empty-result or
         /// null-result paths.
         /// </summary>
-        public Task<(List<Mileage> Mileage, DateTime MileageDate)> GetMilages(bool forceApi)
+        public Task<(List<Mileage> milage, DateTime lastRefreshDate)> GetMilages(bool forceApi)
         {
             return Task.FromResult((JsonConvert.DeserializeObject<List<Mileage>>(GetJSON()), DateTime.Now));
         }

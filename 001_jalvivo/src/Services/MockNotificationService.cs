@@ -15,7 +15,7 @@ namespace jalvivo.Services
     /// </summary>
     public class MockNotificationService : INotificationService
     {
-        public Task<(List<Notification> notifications, DateTime updated)> GetNotifications(string type)
+        public Task<(List<Notification> notifications, DateTime lastRefreshDate)> GetNotifications(string type)
         {
             var not = new List<Notification>(); 
 

@@ -10,7 +10,7 @@ namespace jalvivo.Services
     /// </summary>
     public class MockScoreService : IScoreService
     {
-        public Task<(List<Score> scores, DateTime updated)> GetScores(bool forceApi)
+        public Task<(List<Score> score, DateTime lastRefreshDate)> GetScores(bool forceApi)
         {
             return Task.FromResult((new List<Score>(), DateTime.Now));
         }

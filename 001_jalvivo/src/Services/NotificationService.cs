@@ -72,7 +72,7 @@ namespace jalvivo.Services
         }
 
 
-        public async Task<(List<Notification> notifications, DateTime updated)> GetNotifications(string type)
+        public async Task<(List<Notification> notifications, DateTime lastRefreshDate)> GetNotifications(string type)
         {
             bool doCall = false;
             var lastCheck = await App.Database.GetAPICheck(type); // Get date of last successful API call from SQLite API table

@@ -74,7 +74,7 @@ namespace jalvivo.Services
         /// ago, whatever forceApi says. The check time moves forward only after a successful fetch,
         /// so a failed call is tried again next time.
         /// </summary>
-        public async Task<(List<Score> scores, DateTime lastCheck)> GetScores(bool forceApi)
+        public async Task<(List<Score> score, DateTime lastRefreshDate)> GetScores(bool forceApi)
         {
             var lastCheck = await App.Database.GetAPICheck("scores");
 

@@ -30,6 +30,7 @@ namespace jalvivo.ViewModels
         private ContactsResponse contacts;
         private int messageCount;
         private bool useNativeMap;
+        private bool isDebug;
 
         public int MessageCount
         {
@@ -67,6 +68,12 @@ namespace jalvivo.ViewModels
         {
             get { return this.useNativeMap; }
             set { SetProperty(ref this.useNativeMap, value); }
+        }
+
+        public bool IsDebug
+        {
+            get { return this.isDebug; }
+            set { SetProperty(ref this.isDebug, value); }
         }
 
         List<Notification> notifications = new List<Notification>();

@@ -4,7 +4,6 @@ using jalvivo.Models;
 using jalvivo.Services;
 using Xamarin.Forms;
 using System.Collections.ObjectModel;
-using jalvivo.Data;
 using System.Threading.Tasks;
 using jalvivo.Interfaces;
 
@@ -69,7 +68,7 @@ namespace jalvivo.ViewModels
             // still clears IsBusy.
             try
             {
-                var result = await _rssService.GetItemsFromServer("https://www.insurer.example/learner-drivers/feed/");
+                var result = await _rssService.GetItemsFromServer(AppConstants.RSSFeedUrl);
 
                 // The list is only cleared when the feed returns items, so an empty result keeps
                 // the items already shown.

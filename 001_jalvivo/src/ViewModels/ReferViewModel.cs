@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using jalvivo.Helpers;
-using jalvivo.Pages;
 using jalvivo.Services;
 using Xamarin.Forms;
 using jalvivo.Models;

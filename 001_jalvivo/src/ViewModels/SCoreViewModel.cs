@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Input;
 using jalvivo.Helpers;
-using jalvivo.Pages;
 using jalvivo.Services;
 using Xamarin.Forms;
 using jalvivo.Models;

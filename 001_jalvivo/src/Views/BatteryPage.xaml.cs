@@ -1,4 +1,3 @@
-using jalvivo.Common;
 using jalvivo.Services;
 using jalvivo.ViewModels;
 using Microsoft.AppCenter.Analytics;
@@ -95,7 +94,7 @@ namespace jalvivo.Views
         {
             // History is loaded before navigating, so the history page opens with its data already
             // on the shared view model.
-            await vm.LoadHistoricalData();
+            await vm.LoadHistoricalData(false);
             await Navigation.PushAsync(new BatteryHistoryPage(vm));
             
         }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using jalvivo.Models;
-using jalvivo.Tools;
 using jalvivo.ViewModels;
 using Microsoft.AppCenter.Analytics;
 using Xamarin.Forms;

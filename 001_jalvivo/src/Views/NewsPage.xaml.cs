@@ -18,7 +18,7 @@ namespace jalvivo.Views
             // Links with other schemes are left for the WebView to handle.
             if (e.Url.StartsWith("http://") || e.Url.StartsWith("https://"))
             {
-                if(!e.Url.Contains("news-static.example"))
+                if(!e.Url.Contains(new Uri(AppConstants.NewsPageUrl).Authority))
                 {
                     Device.OpenUri(new Uri(e.Url));
                     // Cancelling stops the WebView from also loading the page once the browser has

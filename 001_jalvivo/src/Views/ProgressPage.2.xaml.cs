@@ -1,6 +1,7 @@
 using System;
 using Infragistics.XamarinForms;
 using Infragistics.XamarinForms.Controls.Charts;
+using BrushTypeConverter = Infragistics.XamarinForms.BrushTypeConverter;
 using jalvivo.Converters;
 using jalvivo.Views.Controls;
 using Xamarin.Forms;
@@ -8,16 +9,10 @@ using Xamarin.Forms.Xaml;
 
 namespace jalvivo.Views
 {
-	[XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class ProgressPage : ContentPage
 	{
 		private StatsTile BestScoreTile;
 		private StatsTile PremiumTile;
-
-		public ProgressPage()
-		{
-			InitializeComponent();
-		}
 
 		private void InitializeComponent()
 		{

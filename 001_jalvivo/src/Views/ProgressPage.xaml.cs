@@ -36,7 +36,7 @@ namespace jalvivo.Views
             base.OnAppearing();
 
             // This runs on every appearance, so returning to the page reloads the data.
-            vm.LoadData();
+            vm.LoadData(false);
 
             // Exact case-sensitive match; any other AppType, including null, shows both tiles.
             if (App.AppViewModel.AppType == "Advanced" || App.AppViewModel.AppType == "Expiring")

@@ -1,7 +1,6 @@
 using System;
 using jalvivo.Converters;
 using jalvivo.Resources;
-using jalvivo.Utils;
 using jalvivo.Views.Controls;
 using Xamarin.Essentials;
 using Xamarin.Forms;
@@ -36,19 +35,14 @@ namespace jalvivo.Views
             public Boolean Received { get; set; }
         }
 
-        public static ReferFriendButton frmOne;
-        public static ReferFriendButton frmTwo;
-        public static ReferFriendButton frmThree;
-        public static Grid grdSummary;
-        public static Frame frmPending;
-        public static Frame frmAccepted;
-        public static Frame frmComplete;
-        public static Button btnGo;
-
-        public ReferPage()
-        {
-            InitializeComponent();
-        }
+        private ReferFriendButton frmOne;
+        private ReferFriendButton frmTwo;
+        private ReferFriendButton frmThree;
+        private Grid grdSummary;
+        private Frame frmPending;
+        private Frame frmAccepted;
+        private Frame frmComplete;
+        private Button btnGo;
 
         private void InitializeComponent()
         {
@@ -253,27 +247,6 @@ namespace jalvivo.Views
             // A missing key throws KeyNotFoundException and a value of another type throws
             // InvalidCastException, both while the page is being built.
             return (T)Application.Current.Resources[key];
-        }
-
-        void BtnGo_OnClicked(object sender, EventArgs e)
-        {
-            // A refresh or earlier tap still in progress makes the button do nothing, which keeps
-            // a second invite page from being pushed.
-            if (DataService.isDataRefreshing)
-            {
-                return;
-            }
-            
-            // The flag and the disabled button are set before navigating; nothing here resets
-            // them, so whatever runs next must clear them or the button stays dead.
-            DataService.isDataRefreshing = true;
-            btnGo.IsEnabled = false;
-            Utility.PlayATouchSound();
-#pragma warning disable CS4014 //Because this call is not awaited, execution of the current method continues before the call is completed
-            // The push is not awaited, so the handler returns at once and any exception from the
-            // navigation is not observed here.
-            Navigation.PushAsync(new ReferFriendPage());
-#pragma warning restore CS4014 
         }
     }
 }

@@ -23,6 +23,7 @@ namespace jalvivo.Views
             try
             {
                 InitializeComponent();
+                BindingContext = vm;
                 // Forces British formatting for dates and numbers on this screen. The culture is
                 // set only if InitializeComponent did not throw.
                 System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("en-GB");
@@ -102,9 +103,6 @@ namespace jalvivo.Views
 
         private void btnCall_Clicked(object sender, EventArgs e)
         {
-            // The dialer is opened here before the try block as well, so one tap can launch it
-            // twice, and an exception from this call is not caught below.
-            Launcher.OpenAsync(new System.Uri("tel:" + App.User.SupportNumber));
             try
             {
                 PhoneDialer.Open(App.User.SupportNumber);
@@ -122,9 +120,6 @@ namespace jalvivo.Views
 
         private void btnCallRenewal_Clicked(object sender, EventArgs e)
         {
-            // Same double launch as the support button: this call runs before PhoneDialer.Open and
-            // is not protected by the try block.
-            Launcher.OpenAsync(new System.Uri("tel:" + App.User.RenewalNumber));
             try
             {
                 PhoneDialer.Open(App.User.RenewalNumber);

@@ -5,7 +5,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Xamarin.Essentials;
 
-using jalvivo.Controls;
 using jalvivo.ViewModels;
 using Microsoft.AppCenter.Analytics;
 

@@ -4,7 +4,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Xamarin.Essentials;
 
-using jalvivo.FluxCore;
 
 namespace jalvivo.Views.Controls
 {

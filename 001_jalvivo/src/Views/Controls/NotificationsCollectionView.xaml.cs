@@ -108,7 +108,7 @@ namespace jalvivo.Views.Controls
 
 
             var item = ((Button)sender).BindingContext as Notification;
-            Application.Current.MainPage.Navigation.PushModalAsync(new Views.Controls.EmailViewer(item));
+            Application.Current.MainPage.Navigation.PushModalAsync(new EmailViewer(item));
 
         }
     }

@@ -11,6 +11,11 @@ namespace jalvivo.Views.Controls
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ReferFriendButton : ContentView
     {
+        /// <summary>
+        /// The slot (0 to 2) this button shows on the referral page.
+        /// </summary>
+        public int FriendIndex { get; set; }
+
         public ReferFriendButton()
         {
             InitializeComponent();

@@ -1,0 +1,53 @@
+using System;
+using System.IO;
+using System.Linq;
+using ApiServer;
+using Host;
+using SQLite;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace jalvivo.Tests
+{
+    /// <summary>
+    /// One run of the app as its users run it: the stand-in server with its sample data, and the
+    /// app started by the headless host on an empty device.
+    /// </summary>
+    public sealed class AppRun : IDisposable
+    {
+        public const string ReadyToken = "7d3f1e2a-9c44-4b1e-8f0a-2c5d6e7f8a90";
+        static readonly string DataFolder = Path.Combine(Path.GetTempPath(), "jalvivo-tests-" + Environment.ProcessId);
+
+        public readonly RunningServer Server;
+        public readonly HeadlessHost Host;
+
+        static AppRun()
+        {
+            // The app keeps its database in the platform's application data folder.
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Directory.CreateDirectory(Path.Combine(DataFolder, ".config")).FullName);
+        }
+
+        public AppRun(bool testMode = false, Action<RunningServer> beforeStart = null, bool signedIn = false)
+        {
+            SQLiteAsyncConnection.ResetPool();
+            foreach (var file in Directory.GetFiles(DataFolder))
+                File.Delete(file);
+
+            Server = StandInServer.StartAsync().GetAwaiter().GetResult();
+            beforeStart?.Invoke(Server);
+            Host = new HeadlessHost(new HostOptions { DataFolder = DataFolder, Server = Server.BaseAddress, TestMode = testMode });
+            Host.Start();
+        }
+
+        public string Do(string command) => Host.Execute(command);
+
+        public bool Reported(string text) => Host.Reports.Any(r => r.Contains(text));
+
+        public void Dispose()
+        {
+            Host.Stop();
+            Server.Dispose();
+        }
+    }
+}
