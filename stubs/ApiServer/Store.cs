@@ -368,7 +368,7 @@ public sealed class Store
     object FriendJson(Friend f)
     {
         var validDays = (int?)referral["ValidDays"] ?? 30;
-        var daysLeft = f.Status == "Referred" ? Math.Max(0, validDays - (DateTime.Today - f.ReferredOn).Days) : 0;
+        var daysLeft = f.Status == "Pending" ? Math.Max(0, validDays - (DateTime.Today - f.ReferredOn).Days) : 0;
         return new { f.MobileNumber, f.FirstName, f.Surname, DaysToExpiry = daysLeft, f.Status, f.IsExisting, f.IsLearner };
     }
 
@@ -377,9 +377,9 @@ public sealed class Store
         lock (gate)
         {
             List<object> InStatus(string status) => account.Friends.Where(f => f.Status == status).Select(FriendJson).ToList();
-            var completed = InStatus("Completed");
+            var completed = InStatus("FluxJoined").Concat(InStatus("Paid")).ToList();
             var accepted = InStatus("Accepted");
-            var referred = InStatus("Referred");
+            var referred = InStatus("Pending");
             return new
             {
                 IsQualified = account.IsReferralQualified,
@@ -412,7 +412,7 @@ public sealed class Store
                 return new Reply(400, "This friend has already been referred");
             account.Friends.Add(new Friend
             {
-                FirstName = firstName.Trim(), Surname = surname.Trim(), MobileNumber = mobile.Trim(), Status = "Referred",
+                FirstName = firstName.Trim(), Surname = surname.Trim(), MobileNumber = mobile.Trim(), Status = "Pending",
                 IsLearner = isLearner, IsExisting = isExisting, ReferredOn = DateTime.Today,
             });
         }

@@ -4,6 +4,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -37,6 +38,7 @@ namespace Host
         readonly HostOptions options;
         readonly List<AlertArguments> alerts = new List<AlertArguments>();
         readonly List<ActionSheetArguments> actionSheets = new List<ActionSheetArguments>();
+        readonly ConditionalWeakTable<CarouselView, object> scrolled = new ConditionalWeakTable<CarouselView, object>();
         readonly ConditionalWeakTable<WebView, string> webViews = new ConditionalWeakTable<WebView, string>();
         readonly ConditionalWeakTable<ItemsView, Dictionary<object, View>> itemViews = new ConditionalWeakTable<ItemsView, Dictionary<object, View>>();
         Page shownPage;
@@ -52,9 +54,11 @@ namespace Host
         public void Start()
         {
             Directory.CreateDirectory(options.DataFolder);
+            // The phone's locale.
+            CultureInfo.DefaultThreadCurrentCulture = CultureInfo.DefaultThreadCurrentUICulture = CultureInfo.CurrentCulture = CultureInfo.CurrentUICulture = new CultureInfo("en-GB");
             previousContext = System.Threading.SynchronizationContext.Current;
             System.Threading.SynchronizationContext.SetSynchronizationContext(MainThread);
-            Device.PlatformServices = new PlatformServices(MainThread);
+            Device.PlatformServices = new PlatformServices(MainThread, Report, options.DataFolder);
             DependencyService.Register<ISystemResourcesProvider, SystemResources>();
             DependencyService.RegisterSingleton<IDeserializer>(new PropertiesStore(options.DataFolder));
             Platform = new PlatformInterfaces(Report, Path.GetFullPath(Path.Combine(AppContext.BaseDirectory, "Assets")));
@@ -63,7 +67,7 @@ namespace Host
             DependencyService.RegisterSingleton<INotificationCheckerService>(Platform);
             DependencyService.RegisterSingleton<IBaseUrl>(Platform);
             Xamarin.Essentials.DeviceStandIn.DataFolder = options.DataFolder;
-            Xamarin.Essentials.DeviceStandIn.Requested += Report;
+            Xamarin.Essentials.DeviceStandIn.Requested += Record;
 
             MessagingCenter.Subscribe<Page, AlertArguments>(this, Page.AlertSignalName, (page, alert) =>
             {
@@ -92,7 +96,7 @@ namespace Host
             MessagingCenter.Unsubscribe<Page, AlertArguments>(this, Page.AlertSignalName);
             MessagingCenter.Unsubscribe<Page, ActionSheetArguments>(this, Page.ActionSheetSignalName);
             MessagingCenter.Unsubscribe<AppShell>(this, "getToken");
-            Xamarin.Essentials.DeviceStandIn.Requested -= Report;
+            Xamarin.Essentials.DeviceStandIn.Requested -= Record;
             System.Threading.SynchronizationContext.SetSynchronizationContext(previousContext);
         }
 
@@ -109,9 +113,15 @@ namespace Host
 
         void Report(string line)
         {
+            Record(line);
+            Console.WriteLine(line);
+        }
+
+        /// <summary>Keeps what a stand-in reported itself, for the tests.</summary>
+        void Record(string line)
+        {
             lock (Reports)
                 Reports.Add(line);
-            Console.WriteLine(line);
         }
 
         /// <summary>
@@ -136,6 +146,8 @@ namespace Host
             if (main != shownMain)
             {
                 shownMain = main;
+                if (main != null)
+                    Attach(main);
                 main?.SendAppearing();
                 changed = true;
             }
@@ -145,6 +157,8 @@ namespace Host
             {
                 shownPage?.SendDisappearing();
                 shownPage = page;
+                if (page != null)
+                    Attach(page);
                 page?.SendAppearing();
                 changed = true;
             }
@@ -153,8 +167,21 @@ namespace Host
             {
                 foreach (var webView in Tree(page).OfType<WebView>())
                     changed |= Load(webView);
+                foreach (var carousel in Tree(page).OfType<CarouselView>().Where(c => !scrolled.TryGetValue(c, out _)))
+                {
+                    // A carousel shows the item at its position; scrolling moves the position.
+                    scrolled.Add(carousel, null);
+                    carousel.PositionChanged += (sender, e) => carousel.CurrentItem = Items(carousel).ElementAtOrDefault(e.CurrentPosition);
+                    carousel.ScrollToRequested += (sender, e) => carousel.Position = e.Mode == ScrollToMode.Position ? e.Index : Items(carousel).ToList().IndexOf(e.Item);
+                }
             }
             return changed;
+        }
+
+        /// <summary>A page on screen has a renderer, so its alerts and questions are sent.</summary>
+        static void Attach(Page page)
+        {
+            page.IsPlatformEnabled = true;
         }
 
         /// <summary>The page on screen: a modal page, else the top of the shell's stack.</summary>
@@ -181,7 +208,7 @@ namespace Host
         /// <summary>A WebView gets a JavaScript runner that runs nothing, and its source is loaded.</summary>
         bool Load(WebView webView)
         {
-            var url = webView.Source is UrlWebViewSource u ? u.Url : webView.Source is HtmlWebViewSource h ? h.BaseUrl ?? "about:blank" : null;
+            var url = webView.Source is UrlWebViewSource u ? u.Url : webView.Source is HtmlWebViewSource h ? h.BaseUrl ?? "file:///android_asset/" : null;
             if (url == null)
                 return false;
             if (webViews.TryGetValue(webView, out var loaded) && loaded == url)
@@ -225,7 +252,7 @@ namespace Host
             switch (element)
             {
                 case ListView listView:
-                    return Cells(listView).Select(c => c.cell);
+                    return new[] { listView.Header, listView.Footer }.OfType<Element>().Concat(Cells(listView).Select(c => c.cell));
                 case CarouselView carousel:
                     var current = Items(carousel).Skip(carousel.Position).Take(1);
                     return current.Select(item => (Element)ItemView(carousel, item)).Where(v => v != null);
@@ -427,12 +454,15 @@ namespace Host
             catch (Exception e)
             {
                 Settle();
-                return "! " + e.Message;
+                return "! " + e.GetBaseException().Message;
             }
         }
 
+        /// <summary>The first word, or the first "quoted words", and the rest.</summary>
         static (string first, string rest) Split(string text)
         {
+            if (text.StartsWith("\"") && text.IndexOf('"', 1) > 0)
+                return (text.Substring(1, text.IndexOf('"', 1) - 1), text.Substring(text.IndexOf('"', 1) + 1).Trim());
             var parts = text.Split(' ', 2);
             return (parts[0], parts.Length > 1 ? parts[1] : "");
         }
@@ -455,6 +485,14 @@ namespace Host
             Settle();
             if (task.IsFaulted)
                 throw task.Exception.InnerException;
+        }
+
+        /// <summary>Runs the UI thread until the app's task is done, and gives its result.</summary>
+        public T Wait<T>(Task<T> task)
+        {
+            while (!task.IsCompleted)
+                Settle();
+            return task.GetAwaiter().GetResult();
         }
 
         void Open(string target)

@@ -69,8 +69,15 @@ namespace Host
     class PlatformServices : IPlatformServices
     {
         readonly MainThread mainThread;
+        readonly Action<string> report;
+        readonly AppStorage storage;
 
-        public PlatformServices(MainThread mainThread) => this.mainThread = mainThread;
+        public PlatformServices(MainThread mainThread, Action<string> report, string dataFolder)
+        {
+            this.mainThread = mainThread;
+            this.report = report;
+            storage = new AppStorage(Path.Combine(dataFolder, "storage"));
+        }
 
         public bool IsInvokeRequired => !mainThread.IsCurrent;
         public string RuntimePlatform => Device.Android;
@@ -82,8 +89,8 @@ namespace Host
         public string GetHash(string input) => Convert.ToHexString(SHA256.HashData(Encoding.UTF8.GetBytes(input)));
         public string GetMD5Hash(string input) => GetHash(input);
         public Color GetNamedColor(string name) => Color.Default;
-        public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException();
-        public void OpenUriAction(Uri uri) => Console.WriteLine($"[Device] Open {uri}");
+        public IIsolatedStorageFile GetUserStoreForApplication() => storage;
+        public void OpenUriAction(Uri uri) => report($"[Device] Open {uri}");
         public void QuitApplication() { }
         public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint) => new SizeRequest(new Size(100, 20));
 
@@ -110,6 +117,22 @@ namespace Host
                     timer.Dispose();
             }), null, interval, interval);
         }
+    }
+
+    /// <summary>The app's private storage (Forms keeps its image cache there), in the data folder.</summary>
+    class AppStorage : IIsolatedStorageFile
+    {
+        readonly string root;
+
+        public AppStorage(string root) => this.root = Directory.CreateDirectory(root).FullName;
+
+        string Full(string path) => Path.Combine(root, path);
+        public Task CreateDirectoryAsync(string path) => Task.FromResult(Directory.CreateDirectory(Full(path)));
+        public Task<bool> GetDirectoryExistsAsync(string path) => Task.FromResult(Directory.Exists(Full(path)));
+        public Task<bool> GetFileExistsAsync(string path) => Task.FromResult(File.Exists(Full(path)));
+        public Task<DateTimeOffset> GetLastWriteTimeAsync(string path) => Task.FromResult<DateTimeOffset>(File.GetLastWriteTimeUtc(Full(path)));
+        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access) => Task.FromResult<Stream>(File.Open(Full(path), mode, access));
+        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access, FileShare share) => Task.FromResult<Stream>(File.Open(Full(path), mode, access, share));
     }
 
     /// <summary>Animations have no screen to run on, so each one runs to its end at once.</summary>

@@ -28,7 +28,7 @@ namespace jalvivo.Tests
             Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Directory.CreateDirectory(Path.Combine(DataFolder, ".config")).FullName);
         }
 
-        public AppRun(bool testMode = false, Action<RunningServer> beforeStart = null, bool signedIn = false)
+        public AppRun(bool testMode = false, Action<RunningServer> beforeStart = null)
         {
             SQLiteAsyncConnection.ResetPool();
             foreach (var file in Directory.GetFiles(DataFolder))
@@ -41,6 +41,19 @@ namespace jalvivo.Tests
         }
 
         public string Do(string command) => Host.Execute(command);
+
+        /// <summary>Registers an account from the Account page and accepts the terms, as its user would.</summary>
+        public string SignIn(string surname = "Taylor", string registration = "YH19 KXD", string email = "sam.taylor@example.com")
+        {
+            Do("open account");
+            Do($"type txtSurname {surname}");
+            Do($"type txtReg {registration}");
+            Do($"type txtEmail {email}");
+            Do("tap Register");
+            Do($"type txtVerificationCode {Server.Store.LastVerificationCode(email)}");
+            Do("tap Confirm");
+            return Do("tap Accept");
+        }
 
         public bool Reported(string text) => Host.Reports.Any(r => r.Contains(text));
 

@@ -47,10 +47,10 @@ namespace jalvivo.Services
                     try
                     {
                         // The Id comes from the sent time as month, day, hour, minute, second with
-                        // no year, so a notification sent at 14:05:09 on 3 July becomes 703140509.
+                        // no year, so a notification sent at 14:05:09 on 3 July becomes 0703140509.
                         // Two items sent in the same second share an Id, and the same moment a
                         // year apart does too.
-                        item.Id = int.Parse(item.Sent.ToString("MdHHmmss"));
+                        item.Id = int.Parse(item.Sent.ToString("MMddHHmmss"));
                         item.type = type;
 
                         await App.Database.SaveNotification(item);

@@ -109,13 +109,15 @@ namespace jalvivo.Services
         /// <summary>
         /// In date order, each score's delta is its total minus the previous score's total, and the
         /// first score's delta is 0. For example, totals 100, 120, 110 give deltas 0, 20, -10.
-        /// First() throws when no scores are stored.
+        /// With no scores stored there is nothing to work out.
         /// </summary>
         public async Task CalculatesDeltas()
         {
 
             var scores = await App.Database.GetScores();
             List<Score> sortedScores = scores.OrderBy(x => x.ScoreDate).ToList();
+            if (sortedScores.Count == 0)
+                return;
 
             long startTotal = sortedScores.First().TotalScorePoints;
 

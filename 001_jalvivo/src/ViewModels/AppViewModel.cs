@@ -131,9 +131,7 @@ namespace jalvivo.ViewModels
             else
             {
                 Notifications.Clear();
-                // This sets the field directly, so no change notification is raised for
-                // MessageCount.
-                messageCount = 0;
+                MessageCount = 0;
             }
 
             return false;
@@ -166,8 +164,9 @@ namespace jalvivo.ViewModels
             }
             catch (Exception ex)
             {
-                // Any failure is logged and reported as false; IsBusy is not reset on this path.
+                // Any failure is logged and reported as false.
                 Crashes.TrackError(ex);
+                IsBusy = false;
                 return false;
             }
         }
@@ -228,12 +227,11 @@ namespace jalvivo.ViewModels
         }
 
         /// <summary>
-        /// The message passed in is not stored; the list is reloaded from the service and the count
-        /// recalculated from whatever Notifications holds at that moment.
+        /// The message is put at the top of the list and the unread count recalculated.
         /// </summary>
         public void AddMessage(Notification msg)
         {
-            LoadMessages();
+            Notifications = new[] { msg }.Concat(Notifications).ToList();
             MessageCount = Notifications.Where(n => n.IsDismissed == false).Count();
         }
 

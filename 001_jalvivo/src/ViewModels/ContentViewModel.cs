@@ -149,10 +149,8 @@ namespace jalvivo.ViewModels
 
         public void SelectNextArticle()
         {
-            // The next article is selected first, which sets NextArticle to that article's own
-            // follow-on, and then NextArticle is cleared.
+            // Selecting the next article sets NextArticle to that article's own follow-on.
             SelectArticle(NextArticle);
-            NextArticle = null;
         }
 
         public ICommand RefreshCommand

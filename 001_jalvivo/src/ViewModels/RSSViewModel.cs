@@ -10,9 +10,9 @@ using jalvivo.Interfaces;
 namespace jalvivo.ViewModels
 {
     /// <summary>
-    /// Lists learner-driver news from a fixed feed address.
+    /// Lists learner-driver news from the feed address in AppConstants.
     /// </summary>
-    public class RSSViewModel : BatteryViewModel
+    public class RSSViewModel : BaseViewModel
     {
         RSSService _rssService = new RSSService();
         bool _isRefreshing;

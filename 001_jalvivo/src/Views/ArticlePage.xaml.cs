@@ -201,12 +201,14 @@ namespace jalvivo.Views
             if (e.Url.StartsWith("bellario"))
             {
                 string articleId = e.Url.ToString().Replace("bellario://", "");
+                e.Cancel = true;
                 vm.SelectArticle(articleId);
                 SetContent();
             }
             // This prefix also matches https, so secure links open in the system browser as well.
             if (e.Url.StartsWith("http"))
             {
+                e.Cancel = true;
                 await Browser.OpenAsync(e.Url, BrowserLaunchMode.SystemPreferred);
             }
         }

@@ -102,7 +102,7 @@ namespace jalvivo.Views
                 }
                 EmailMessage message = new EmailMessage
                 {
-                    Subject = "Reg: :" + App.User.RegistrationNumber,
+                    Subject = "Reg: " + App.User.RegistrationNumber,
                     Body = "",
                     To = EmailAddress
                 };

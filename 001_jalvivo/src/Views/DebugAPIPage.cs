@@ -21,20 +21,17 @@ namespace jalvivo.Views
 		void ListView_ItemSelected(System.Object sender, Xamarin.Forms.SelectedItemChangedEventArgs e)
 		{
 			var APIResponse = e.SelectedItem as APIResponse;
+			apiResponseTime.Text = "Execution Time: " + APIResponse.ResponseTime.ToString();
 			try
 			{
 				// Parse then re-serialize with Indented to pretty-print the reply; any non-JSON
 				// text throws here and falls to the catch, which shows the raw text trimmed.
 				var obj = Newtonsoft.Json.JsonConvert.DeserializeObject(APIResponse.Response);
 				apiResponseLabel.Text = Newtonsoft.Json.JsonConvert.SerializeObject(obj,Newtonsoft.Json.Formatting.Indented);
-				// Set only when the reply parsed as JSON, so the catch path leaves the previous
-				// call's time on screen.
-				apiResponseTime.Text = "Execution Time: " + APIResponse.ResponseTime.ToString();
-
 			}
 			catch
 			{
-				apiResponseLabel.Text = APIResponse.Response.Trim();
+				apiResponseLabel.Text = APIResponse.Response?.Trim();
 			}
 			apiURILabel.Text = APIResponse.Uri;
 			

@@ -34,6 +34,9 @@ namespace jalvivo.Views
             // The button text is the filter key, so each XAML Text must exactly match the category
             // names in the loaded articles.
             string category = ((Button)sender).Text;
+            // A category tapped before the content has loaded waits for it.
+            if (vm.CategoryContent == null && !await vm.LoadArticles("faq", false))
+                return;
             // This one topic matches on ParentCategory instead of Category.
             if (category == "General Telematics Questions")
             {

@@ -47,9 +47,8 @@ namespace jalvivo.Views
             }
             catch (Exception ex)
             {
-                // Any failure while building the page tells the user and leaves the page.
+                // Any failure while building the page is told to the user.
                 Application.Current.MainPage.DisplayAlert("Error", "There was a problem opening this page, please try again", "OK");
-                Application.Current.MainPage.Navigation.PopAsync();
             }
         }
 
@@ -164,7 +163,7 @@ namespace jalvivo.Views
             base.OnDisappearing();
             //reset our map
             nativeMap.MapElements.Clear(); //have to clear all the markers and lines before leaving the page
-            vm.Infringements.Clear();
+            vm.Infringements?.Clear();
             nativeMap = null;
         }
 

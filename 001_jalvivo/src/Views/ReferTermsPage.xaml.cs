@@ -50,10 +50,9 @@ namespace jalvivo.Views
 
         async void btnAccept_Clicked(System.Object sender, System.EventArgs e)
         {
-            // The signature is awaited before moving on, so the add-friend form opens only after
-            // the signing call completes.
-            await App.AppViewModel.SignTerms(vm.RAFTermsName, vm.RAFTermsVersion);
-            Navigation.PushAsync(new ReferAddFriendPage(vm));
+            // The add-friend form opens only once the server has taken the signature.
+            if (await App.AppViewModel.SignTerms(vm.RAFTermsName, vm.RAFTermsVersion))
+                await Navigation.PushAsync(new ReferAddFriendPage(vm));
         }
 
         async void WebView_OnNavigating(object sender, WebNavigatingEventArgs e)

@@ -56,7 +56,8 @@ namespace jalvivo.ServicesCyvilio.LearnerDrivers.Services
 
         public async Task<bool> GetContentAndSave(string type)
         {
-            var existingItems = await App.Database.GetContentItems(type);
+            // Web links are stored with the type "link".
+            var existingItems = await App.Database.GetContentItems(type == "webLink" ? "link" : type);
             if (type == "article")
             {
                 //get the articles and generate guid from the Id                            
