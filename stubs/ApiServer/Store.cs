@@ -68,7 +68,10 @@ public sealed class Store
     const string IsoFormat = "yyyy-MM-ddTHH:mm:sszzz";
 
     readonly object gate = new();
-    readonly JsonObject appTerms, referral, branches, routes, content;
+    readonly JsonObject appTerms, referral, routes, content;
+    /// <summary>Each branch's contacts and opening hours, by branch code.</summary>
+    public JsonObject Branches => branches;
+    readonly JsonObject branches;
     readonly JsonArray vehicles;
     readonly List<Registration> pending = new();
     readonly Dictionary<string, string> codesSent = new(StringComparer.OrdinalIgnoreCase);

@@ -67,7 +67,7 @@ namespace Host
             DependencyService.RegisterSingleton<INotificationCheckerService>(Platform);
             DependencyService.RegisterSingleton<IBaseUrl>(Platform);
             Xamarin.Essentials.DeviceStandIn.DataFolder = options.DataFolder;
-            Xamarin.Essentials.DeviceStandIn.Requested += Record;
+            Xamarin.Essentials.DeviceStandIn.Requested += RecordDevice;
 
             MessagingCenter.Subscribe<Page, AlertArguments>(this, Page.AlertSignalName, (page, alert) =>
             {
@@ -96,7 +96,7 @@ namespace Host
             MessagingCenter.Unsubscribe<Page, AlertArguments>(this, Page.AlertSignalName);
             MessagingCenter.Unsubscribe<Page, ActionSheetArguments>(this, Page.ActionSheetSignalName);
             MessagingCenter.Unsubscribe<AppShell>(this, "getToken");
-            Xamarin.Essentials.DeviceStandIn.Requested -= Record;
+            Xamarin.Essentials.DeviceStandIn.Requested -= RecordDevice;
             System.Threading.SynchronizationContext.SetSynchronizationContext(previousContext);
         }
 
@@ -117,12 +117,14 @@ namespace Host
             Console.WriteLine(line);
         }
 
-        /// <summary>Keeps what a stand-in reported itself, for the tests.</summary>
         void Record(string line)
         {
             lock (Reports)
                 Reports.Add(line);
         }
+
+        /// <summary>The device stand-in prints its requests itself; they are kept for the tests.</summary>
+        void RecordDevice(string request) => Record("[Device] " + request);
 
         /// <summary>
         /// Runs the UI thread until it is idle, then does what a renderer would for what is now

@@ -20,7 +20,8 @@ namespace jalvivo.Tests
         static readonly string DataFolder = Path.Combine(Path.GetTempPath(), "jalvivo-tests-" + Environment.ProcessId);
 
         public readonly RunningServer Server;
-        public readonly HeadlessHost Host;
+        public HeadlessHost Host { get; private set; }
+        readonly bool testMode;
 
         static AppRun()
         {
@@ -36,8 +37,22 @@ namespace jalvivo.Tests
 
             Server = StandInServer.StartAsync().GetAwaiter().GetResult();
             beforeStart?.Invoke(Server);
+            this.testMode = testMode;
+            StartApp();
+        }
+
+        void StartApp()
+        {
             Host = new HeadlessHost(new HostOptions { DataFolder = DataFolder, Server = Server.BaseAddress, TestMode = testMode });
             Host.Start();
+        }
+
+        /// <summary>Closes the app and opens it again on the same device.</summary>
+        public void Restart()
+        {
+            Host.Stop();
+            SQLiteAsyncConnection.ResetPool();
+            StartApp();
         }
 
         public string Do(string command) => Host.Execute(command);
