@@ -29,5 +29,17 @@ namespace jalvivo.Tests
             Assert.Null(run.Host.Wait(new BatteryService().GetBatteryLevel(true)).batteryLevel);
             Assert.Equal("1", LastCode());
         }
+
+        [Fact]
+        public void AnOlderAppIsToldOnceThatAnUpgradeIsAvailableAndGoesOn()
+        {
+            using var run = new AppRun(beforeStart: server => server.Store.CurrentApiVersion = "2.1");
+
+            var home = run.SignIn();
+
+            Assert.Contains("£2.35", home);
+            Assert.Contains(App.AppViewModel.APIResponses, r => r.ResponseCode == "302");
+            Assert.Single(run.Host.Reports, r => r == "[Toast] A new version of the app is available. Please upgrade.");
+        }
     }
 }
