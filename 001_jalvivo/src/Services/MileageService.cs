@@ -46,7 +46,7 @@ namespace jalvivo.Services
                     // The latest record date becomes the next start date, and the stored date
                     // never moves backwards.
                     if (mileage.DateTime > lastDate) lastDate = mileage.DateTime;
-                    App.Database.SaveMileage(mileage);
+                    await App.Database.SaveMileage(mileage);
                 }
                 App.User.LastDateWithMileage = lastDate;
                 App.Database.SaveUser().Wait();

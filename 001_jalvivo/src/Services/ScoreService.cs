@@ -54,7 +54,7 @@ namespace jalvivo.Services
                     if (App.AppViewModel.AppType != thisAppType)
                         App.AppViewModel.AppType = thisAppType;
 
-                    App.Database.SaveScore(score);
+                    await App.Database.SaveScore(score);
                 }
 
                 App.User.LastDateWithScore = latest;
