@@ -341,7 +341,7 @@ namespace Host
                 case Page _:
                     return null;
                 case Label label:
-                    return label.FormattedText != null ? string.Concat(label.FormattedText.Spans.Select(s => s.Text)) : label.Text;
+                    return LabelText(label);
                 case Button button:
                     return $"[{button.Text ?? name}]{disabled}";
                 case ImageButton _:
@@ -368,7 +368,7 @@ namespace Host
                 case SwitchCell cell:
                     return $"{cell.Text}: ({(cell.On ? "on" : "off")})";
                 case SwipeView swipe:
-                    return string.Join(" ", swipe.LeftItems.Concat(swipe.RightItems).OfType<SwipeItem>().Select(i => $"[swipe: {i.Text}]"));
+                    return string.Join(" ", SwipeItems(swipe).Select(i => $"[swipe: {i.Text}]"));
                 case Map _:
                 case View _ when IsStandIn(element):
                     return element.ToString();
@@ -376,6 +376,10 @@ namespace Host
                     return null;
             }
         }
+
+        static string LabelText(Label label) => label.FormattedText != null ? string.Concat(label.FormattedText.Spans.Select(s => s.Text)) : label.Text;
+
+        static IEnumerable<SwipeItem> SwipeItems(SwipeView swipe) => swipe.LeftItems.Concat(swipe.RightItems).OfType<SwipeItem>();
 
         static bool IsStandIn(Element element)
         {
@@ -408,13 +412,13 @@ namespace Host
             var page = CurrentPage ?? throw new InvalidOperationException("Nothing on screen.");
             var names = Names(page);
             var elements = Tree(page).Concat(page.ToolbarItems).ToList();
-            string Text(Element e) => e is Label l ? (l.FormattedText != null ? string.Concat(l.FormattedText.Spans.Select(s => s.Text)) : l.Text)
+            string Text(Element e) => e is Label l ? LabelText(l)
                 : e is Button b ? b.Text : e is TextCell c ? c.Text : e is SwitchCell s ? s.Text : e is MenuItem m ? m.Text
                 : e is RadioButton r ? r.Content?.ToString() : e is InputView i ? (i as Entry)?.Placeholder : null;
             return elements.FirstOrDefault(e => names.GetValueOrDefault(e) == target)
                 ?? elements.FirstOrDefault(e => string.Equals(Text(e)?.Trim(), target, StringComparison.OrdinalIgnoreCase))
                 ?? elements.FirstOrDefault(e => Text(e)?.Trim().StartsWith(target, StringComparison.OrdinalIgnoreCase) == true)
-                ?? elements.FirstOrDefault(e => e is SwipeView sv && sv.LeftItems.Concat(sv.RightItems).OfType<SwipeItem>().Any(i => i.Text == target))
+                ?? elements.FirstOrDefault(e => e is SwipeView sv && SwipeItems(sv).Any(i => i.Text == target))
                 ?? throw new InvalidOperationException($"Nothing called \"{target}\" on screen.");
         }
 
@@ -510,7 +514,7 @@ namespace Host
             var element = Find(target);
             if (element is SwipeView swipe)
             {
-                swipe.LeftItems.Concat(swipe.RightItems).OfType<SwipeItem>().First(i => i.Text == target).OnInvoked();
+                SwipeItems(swipe).First(i => i.Text == target).OnInvoked();
                 Settle();
                 return;
             }
