@@ -18,6 +18,7 @@ namespace jalvivo.Tests
             Assert.StartsWith("Home (welcome)\nYour Score (score)\nMileage (mileage)\nSmartbox Battery (battery)\nJourneys (journeys)", menu);
             Assert.Contains("Communications (notifications)", menu);
             Assert.DoesNotContain("Refer a Friend", menu);
+            Assert.Contains("Contact Westbrook Insurance (contact)", menu);
         }
 
         [Fact]

@@ -135,6 +135,7 @@ namespace jalvivo.Views
                     Analytics.TrackEvent("Registered");
                     App.AppViewModel.LoadMessages();
                     await App.AppViewModel.LoadTerms();
+                    await App.AppViewModel.LoadContacts();
                     // Navigation happens before the error labels are hidden.
                     await Shell.Current.GoToAsync("terms");
                     invalidUser.IsVisible = false;
