@@ -38,6 +38,9 @@ namespace jalvivo.Tests
             var week = history.Split('\n').Single(l => l.Contains("CurrentPremium:"));
             Assert.Equal(7, week.Split("=£").Length - 1);
             Assert.EndsWith($"{DateTime.Today.AddDays(-1):dd/MM/yyyy}=£1,466.03", week.Trim());
+            run.Do("tap Month");
+            var month = DateTime.Today.AddDays(-1);
+            Assert.Contains($"CurrentPremium: 01/{month:MM/yyyy}=£", run.Do($"pick pckMonths {month:MMMM yyyy}"));
         }
 
         [Fact]

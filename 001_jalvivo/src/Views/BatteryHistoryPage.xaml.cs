@@ -119,10 +119,10 @@ namespace jalvivo.Views
                     if (days == 30)
                     {
                         var selectedDate = pckMonths.SelectedItem as ChartMonth;
-                        // Both bounds are exclusive, so a reading stamped exactly at StartDate or
-                        // EndDate is left out. An empty picker gives a null selectedDate, which
+                        // From the 1st of the month at midnight up to, not including, the next
+                        // month's 1st. An empty picker gives a null selectedDate, which
                         // throws here and is reported by the catch below.
-                        chartData = vm.Scores.Where(s => s.ScoreDate > selectedDate.StartDate && s.ScoreDate < selectedDate.EndDate).OrderBy(s => s.ScoreDate);
+                        chartData = vm.Scores.Where(s => s.ScoreDate >= selectedDate.StartDate && s.ScoreDate < selectedDate.EndDate).OrderBy(s => s.ScoreDate);
                     }
                     
                     foreach (var score in chartData)

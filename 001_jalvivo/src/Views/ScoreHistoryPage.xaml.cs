@@ -117,9 +117,8 @@ namespace jalvivo.Views
                     else if (days == 30)
                     {
                         var selectedDate = pckMonths.SelectedItem as ChartMonth;
-                        // Both bounds are strict, so entries stamped exactly at StartDate or
-                        // EndDate are left out.
-                        zeykaz = vm.Scores.Where(s => s.ScoreDate > selectedDate.StartDate && s.ScoreDate < selectedDate.EndDate).OrderBy(s => s.ScoreDate);
+                        // From the 1st of the month at midnight up to, not including, the next month's 1st.
+                        zeykaz = vm.Scores.Where(s => s.ScoreDate >= selectedDate.StartDate && s.ScoreDate < selectedDate.EndDate).OrderBy(s => s.ScoreDate);
                     }
                     else
                     {
