@@ -3,6 +3,8 @@ using System.IO;
 using System.IO.Compression;
 using System.Net;
 
+using Microsoft.AppCenter.Crashes;
+
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -60,7 +62,7 @@ namespace jalvivo.Views
 
         void btnCrash_Clicked(System.Object sender, System.EventArgs e)
         {
-            
+            Crashes.GenerateTestCrash();
         }
 
         async void BtnAPI_OnClicked(object sender, EventArgs e)
