@@ -240,6 +240,7 @@ namespace jalvivo.Views
                     if (registrationComplete)
                     {
                         bool userTermsStatus = await App.AppViewModel.LoadTerms();
+                        await App.AppViewModel.LoadContacts();
                         Analytics.TrackEvent("Registered");
                         if (userTermsStatus)
                         {
