@@ -33,7 +33,7 @@ namespace jalvivo
         public static string NotificationChannelName { get; set; } = "FluxChannel";
         public static string TestNotificationHubName { get; set; } = "telemetry-test-hub";
         public static string NotificationHubName { get; set; } = "TelemetryHub-2";
-        public static string TestListenConnectionString { get; set; } = "Endpoint=sb://notifications-test.example/;SharedAccessKeyName=DefaultFullSharedAccessSignature;SharedAccessKey=<SHARED_ACCESS_KEY>";
+        public static string TestListenConnectionString { get; set; } = "Endpoint=sb://notifications-test.example/;SharedAccessKeyName=DefaultListenSharedAccessSignature;SharedAccessKey=<SHARED_ACCESS_KEY>";
         public static string ListenConnectionString { get; set; } = "Endpoint=sb://notifications.example/;SharedAccessKeyName=DefaultListenSharedAccessSignature;SharedAccessKey=<SHARED_ACCESS_KEY>";
         public static string DebugTag { get; set; } = "JalviVo";
         public static string[] SubscriptionTags { get; set; } = { "default" };

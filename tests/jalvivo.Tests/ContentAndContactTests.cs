@@ -92,5 +92,14 @@ namespace jalvivo.Tests
             Assert.Single(Plugin.StoreReview.CrossStoreReview.Current.Requests, r => r.StartsWith("OpenStoreReviewPage"));
             Assert.True(run.Reported("[Device] Email to customerservices@northfield.example subject \"User Feedback: YH19 KXD\""));
         }
+
+        [Fact]
+        public void TheReviewPopupOpensWithoutTheBranchsContacts()
+        {
+            using var run = new AppRun(beforeStart: server => server.Store.Branches.Remove("AF-CC"));
+            run.SignIn();
+
+            Assert.Contains("Enjoying JalviVo?", run.Do("open review"));
+        }
     }
 }

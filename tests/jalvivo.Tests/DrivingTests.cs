@@ -27,6 +27,25 @@ namespace jalvivo.Tests
         }
 
         [Fact]
+        public void AScoreFiveUpOnASuspendedAccountShowsTheSuspension()
+        {
+            using var run = new AppRun(beforeStart: server =>
+            {
+                var scores = server.Store.FindByToken(AppRun.ReadyToken).Scores;
+                foreach (var score in scores)
+                    score["AppType"] = 1;
+                scores[^1]["AlertLevel"] = 3;
+                scores[^1]["TotalScorePoints"] = (long)scores[^2]["TotalScorePoints"] + 5;
+            });
+            run.SignIn();
+
+            var page = run.Do("open score");
+
+            Assert.Contains("Your account has been suspended.", page);
+            Assert.DoesNotContain("Fair", page);
+        }
+
+        [Fact]
         public void ScoreHistoryShowsAWeekOfPremiums()
         {
             using var run = new AppRun();

@@ -1,7 +1,5 @@
 using System;
 using System.Globalization;
-using System.IO;
-using System.Net;
 using Xamarin.Forms;
 
 namespace jalvivo.Converters
@@ -9,25 +7,18 @@ namespace jalvivo.Converters
     public class ImageSourceConverter : IValueConverter
 
     {
-        /// <summary>
-        /// A single WebClient is shared by every instance of this converter.
-        /// </summary>
-        private static WebClient Client = new WebClient();
-
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
             if (value == null)
                 return null;
 
-            // An empty string shows the bundled placeholder icon. Any other value is downloaded as
-            // a URL synchronously on the calling thread.
+            // An empty string shows the bundled placeholder icon. Any other value is a URL that the
+            // image loads in the background; a failed download shows no image.
             if (value == (object)"")
                 return ImageSource.FromFile("fluxiconwithbackground.jpg");
             else
             {
-                byte[] byteArray = Client.DownloadData(value.ToString());
-
-                return ImageSource.FromStream(() => new MemoryStream(byteArray));
+                return ImageSource.FromUri(new Uri(value.ToString()));
             }
 
 

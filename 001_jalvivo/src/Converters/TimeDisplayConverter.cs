@@ -29,10 +29,9 @@ namespace jalvivo.Converters
                     if (result != "")
                         result += " ";
                     int roundedMinutes = ts.Minutes;
-                    // Minutes of 30 or more are shown one higher, so 1:45 shows as "1 hr 46 mins"
-                    // and 59 minutes shows as 60 mins. The minutes never carry into the hour
-                    // count.
-                    if (ts.Minutes > 29)
+                    // Seconds of 30 or more round the minutes up, so 41:20 shows as "41 mins" and
+                    // 39:50 as "40 mins". The minutes never carry into the hour count.
+                    if (ts.Seconds > 29)
                         roundedMinutes = roundedMinutes + 1;
                     result = result + roundedMinutes.ToString() + " mins";
                 }

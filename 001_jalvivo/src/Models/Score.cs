@@ -33,8 +33,8 @@ namespace jalvivo.Models
         public long TotalScorePoints { get; set; }
 
         /// <summary>
-        /// Check order matters. A delta strictly between 0 and 10 returns "Fair" at any AlertLevel.
-        /// For example, delta 5 with AlertLevel 3 gives "Fair" rather than the suspension text.
+        /// Check order matters. A delta strictly between 0 and 10 returns "Fair" at any AlertLevel
+        /// but 3, where the suspension text stands alone.
         /// </summary>
         [Ignore] public string ScoreEstimation
         {
@@ -45,7 +45,7 @@ namespace jalvivo.Models
                     return "Good";
                 }
 
-                if (ScoreDelta > 0 && ScoreDelta < 10)
+                if (ScoreDelta > 0 && ScoreDelta < 10 && AlertLevel != 3)
                 {
                     return "Fair";
                 }
@@ -138,7 +138,7 @@ namespace jalvivo.Models
                     return Color.Green;
                 }
 
-                if (ScoreDelta > 0 && ScoreDelta < 10)
+                if (ScoreDelta > 0 && ScoreDelta < 10 && AlertLevel != 3)
                 {
                     return Color.Orange;
                 }

@@ -437,14 +437,14 @@ namespace jalvivo.Services
         }
 
         /// <summary>
-        /// The three deletes are not awaited, so this method can return before they finish and
-        /// their errors are never observed.
+        /// The three deletes are awaited, so the rows are gone when this returns and a failure
+        /// reaches the caller.
         /// </summary>
         public async Task DeleteJourney(string journeyId)
         {
-            _database.Table<Journey>().DeleteAsync(x => x.Id == journeyId);
-            _database.Table<JourneyParts>().DeleteAsync(x => x.JourneyId == journeyId);
-            _database.Table<JourneyImage>().DeleteAsync(x => x.JourneyId == journeyId);
+            await _database.Table<Journey>().DeleteAsync(x => x.Id == journeyId);
+            await _database.Table<JourneyParts>().DeleteAsync(x => x.JourneyId == journeyId);
+            await _database.Table<JourneyImage>().DeleteAsync(x => x.JourneyId == journeyId);
         }
 
         public async Task<bool> SaveJourneyImage(JourneyImage image)

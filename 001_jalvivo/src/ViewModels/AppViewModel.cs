@@ -173,15 +173,24 @@ namespace jalvivo.ViewModels
 
         public async Task<bool> LoadContacts()
         {
-            if (App.User.isAuthenticated)
+            try
             {
-                IsBusy = true;
-                var res = await contactsService.GetContacts(true);
-                Contacts = res.Item1;
-                IsBusy = false;
-                return true;
+                if (App.User.isAuthenticated)
+                {
+                    IsBusy = true;
+                    var res = await contactsService.GetContacts(true);
+                    Contacts = res.Item1;
+                    IsBusy = false;
+                    return true;
+                }
+                else return false;
             }
-            else return false;
+            catch (Exception ex)
+            {
+                Crashes.TrackError(ex);
+                IsBusy = false;
+                return false;
+            }
         }
 
 

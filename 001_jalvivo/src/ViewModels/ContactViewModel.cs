@@ -243,9 +243,9 @@ namespace jalvivo.ViewModels
 
             // Renewals and customer-service call options are shown only when Contacts allows them
             // and the centre is open right now; UpdateOpenTimes must run first to set
-            // CallCenterOpen.
-            ShowRenewals = Contacts.AllowRenewalsCalls;
-            ShowCustomerService = Contacts.AllowCustomerServiceCalls;
+            // CallCenterOpen. With no contact data both stay hidden.
+            ShowRenewals = Contacts?.AllowRenewalsCalls == true;
+            ShowCustomerService = Contacts?.AllowCustomerServiceCalls == true;
 
             if (CallCenterOpen == false)
             {

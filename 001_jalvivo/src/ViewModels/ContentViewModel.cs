@@ -227,10 +227,11 @@ namespace jalvivo.ViewModels
             }
             catch (Exception ex)
             {
-                // On failure the page shows as empty and false is returned; IsBusy stays true on
-                // this path.
+                // On failure the page shows as empty and false is returned.
+                Crashes.TrackError(ex);
                 IsEmpty = true;
                 IsNotEmpty = false;
+                IsBusy = false;
                 return false;
             }
 

@@ -137,8 +137,8 @@ namespace jalvivo.ViewModels
         }
 
         /// <summary>
-        /// async void, so callers cannot await it and any exception thrown before the inner try
-        /// (for example from GetFriends) goes unhandled.
+        /// async void, so callers cannot await it; each load step catches and reports its own
+        /// failures.
         /// </summary>
         public async void LoadData()
         {
@@ -164,13 +164,20 @@ namespace jalvivo.ViewModels
                 PushEnabled = true;
             }
 
-            var referService = new ReferService();
-            var resultFriends = await referService.GetFriends(true, false);
-            // The refer-a-friend panel needs both a qualified referral and push notifications;
-            // ShowRaf is only ever set true here, never cleared.
-            if (resultFriends.Item1.IsQualified && PushEnabled)
+            try
             {
-                ShowRaf = true;
+                var referService = new ReferService();
+                var resultFriends = await referService.GetFriends(true, false);
+                // The refer-a-friend panel needs both a qualified referral and push notifications;
+                // ShowRaf is only ever set true here, never cleared.
+                if (resultFriends.Item1.IsQualified && PushEnabled)
+                {
+                    ShowRaf = true;
+                }
+            }
+            catch (Exception erf)
+            {
+                Crashes.TrackError(erf);
             }
 
             try

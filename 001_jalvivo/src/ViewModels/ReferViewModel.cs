@@ -4,6 +4,7 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using jalvivo.Helpers;
 using jalvivo.Services;
+using Microsoft.AppCenter.Crashes;
 using Xamarin.Forms;
 using jalvivo.Models;
 using System.Linq;
@@ -67,8 +68,8 @@ namespace jalvivo.ViewModels
         }
 
         /// <summary>
-        /// async void, so callers cannot await it and any exception from GetFriends is not caught
-        /// here. IsBusy makes overlapping calls return at once.
+        /// async void, so callers cannot await it; a failure of GetFriends is reported and clears
+        /// IsBusy. IsBusy makes overlapping calls return at once.
         /// </summary>
         public async void LoadData(bool force)
         {
@@ -77,7 +78,17 @@ namespace jalvivo.ViewModels
 
             IsBusy = true;
 
-            var result = await referService.GetFriends(force, true);
+            (FriendGroups ret, DateTime updated) result;
+            try
+            {
+                result = await referService.GetFriends(force, true);
+            }
+            catch (Exception ex)
+            {
+                Crashes.TrackError(ex);
+                IsBusy = false;
+                return;
+            }
 
             var friendGroup = result.Item1;
 

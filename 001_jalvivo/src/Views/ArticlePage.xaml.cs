@@ -172,9 +172,9 @@ namespace jalvivo.Views
                         videoPlayer.IsEnabled = true;
                         WebView.IsVisible = false;
                         WebView.IsEnabled = false;
-                        // A Source is assigned only while the player has none, so playback starts
-                        // at most once for each page instance.
-                        if (videoPlayer.Source == null)
+                        // A Source is assigned only when the player does not already hold this
+                        // item's video, so each item's video starts once when it is selected.
+                        if (videoPlayer.Source?.OriginalString != vm.SelectedArticle.Link)
                         {
                             // HttpHeaders persists on the player, and adding a key that is already
                             // present would throw, so the header is added only once.

@@ -156,6 +156,16 @@ namespace jalvivo.Views
             {
                 { "name", "Journey Page" }
             });
+            // The map was let go when the page disappeared; coming back takes it up and draws the
+            // journey again.
+            if (nativeMap == null)
+            {
+                nativeMap = this.FindByName<Map>("nativeMap");
+                if (App.AppViewModel.UseNativeMap)
+                    drawPolylines();
+                else
+                    LoadMaps();
+            }
         }
 
         protected override void OnDisappearing()

@@ -244,8 +244,9 @@ namespace jalvivo.Views.Controls
             }
 
             var pLine = new Polyline { StrokeWidth = 5, StrokeColor = lineColor };
-            // _positions is never cleared, so if this runs again the earlier points still count
-            // toward the centering bounds, and another polyline is added to the map.
+            // A new part replaces the previous one, so its points alone set the centering bounds.
+            _positions.Clear();
+            NativeMap.MapElements.Clear();
             foreach (var point in thisPart.P)
             {
                 var pos = new Position(point.La, point.Lo);

@@ -39,7 +39,7 @@ namespace jalvivo.Views.Controls
             {
                 // Routes bound values through the Title setter so TitleLabel shows them. SetValue
                 // with an unchanged value raises no further change.
-                c.Title = newvalue.ToString();
+                c.Title = newvalue?.ToString();
             }
         }
 
