@@ -322,10 +322,10 @@ namespace jalvivo
                 if(result.Item1.IsQualified)
                 {
                     // These positions assume whatever the login branch above has already inserted.
-                    // When that branch is skipped, there are only five or six items, so index 8
-                    // exceeds the count.
+                    // When that branch is skipped, there are only five or six items, so the review
+                    // entry goes at the end.
                     this.Items.Insert(5, MenuItems["refer"]);
-                    this.Items.Insert(8, MenuItems["review"]);
+                    this.Items.Insert(Math.Min(8, this.Items.Count), MenuItems["review"]);
 
                     try
                     {

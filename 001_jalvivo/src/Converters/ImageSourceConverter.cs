@@ -14,7 +14,7 @@ namespace jalvivo.Converters
 
             // An empty string shows the bundled placeholder icon. Any other value is a URL that the
             // image loads in the background; a failed download shows no image.
-            if (value == (object)"")
+            if (value.ToString() == "")
                 return ImageSource.FromFile("fluxiconwithbackground.jpg");
             else
             {

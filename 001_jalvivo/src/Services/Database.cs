@@ -184,7 +184,7 @@ namespace jalvivo.Services
             catch (Exception ex)
             {
                 Crashes.TrackError(ex);
-                return null;
+                return Task.FromResult<User>(null);
             }
         }
 
@@ -467,7 +467,7 @@ namespace jalvivo.Services
             catch (Exception ex)
             {
                 Crashes.TrackError(ex);
-                return null;
+                return Task.FromResult<DVLAInfo>(null);
             }
         }
 

@@ -106,7 +106,7 @@ namespace jalvivo.Services
                 {
                     foreach (var journey in journeysToRemove)
                     {
-                        App.Database.DeleteJourney(journey.Id);
+                        await App.Database.DeleteJourney(journey.Id);
                     }
                 }
                 catch (Exception e)

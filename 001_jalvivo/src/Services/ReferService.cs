@@ -97,10 +97,11 @@ namespace jalvivo.Services
                 catch (Exception ex)
                 {
                     Crashes.TrackError(ex);
+                    return false;
                 }
 
-                // True is returned after any 200 response, even when parsing or saving failed, so
-                // the check date still moves forward.
+                // True is returned only when the reply was parsed and saved, so a failure leaves
+                // the check date where it was and the next load asks again.
                 return true;
             }
             else

@@ -130,7 +130,7 @@ namespace jalvivo.ViewModels
             }
             else
             {
-                Notifications.Clear();
+                Notifications = new List<Notification>();
                 MessageCount = 0;
             }
 

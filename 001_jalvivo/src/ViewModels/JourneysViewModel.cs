@@ -179,7 +179,7 @@ namespace jalvivo.ViewModels
                 SingleJourney = jp.JourneyJSON;
                 IsBusy = false;
 
-                if (SingleJourney != "")
+                if (!string.IsNullOrEmpty(SingleJourney))
                     return true;
 
                 return false;

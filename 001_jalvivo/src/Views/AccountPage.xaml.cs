@@ -63,7 +63,7 @@ namespace jalvivo.Views
                 return false;
             }
 
-            else if (!Regex.IsMatch(vm.User.Email.ToLower(), "[a-z0-9!#$%&'*+/=?^_`{|}~-]+(?:\\.[a-z0-9!#$%&'*+/=?^_`{|}~-]+)*@(?:[a-z0-9](?:[a-z0-9-]*[a-z0-9])?\\.)+[a-z0-9](?:[a-z0-9-]*[a-z0-9])?"))
+            else if (!Regex.IsMatch(vm.User.Email.Trim().ToLower(), "^[a-z0-9!#$%&'*+/=?^_`{|}~-]+(?:\\.[a-z0-9!#$%&'*+/=?^_`{|}~-]+)*@(?:[a-z0-9](?:[a-z0-9-]*[a-z0-9])?\\.)+[a-z0-9](?:[a-z0-9-]*[a-z0-9])?$"))
             {
                 DependencyService.Get<IMessage>().ShortAlert("Email address not valid.");
                 return false;
@@ -174,7 +174,7 @@ namespace jalvivo.Views
         {
             // Null text leaves the invalid-email label as it was.
             if (((Entry)sender).Text == null) return;
-            if (!Regex.IsMatch(((Entry) sender).Text.ToLower(), "[a-z0-9!#$%&'*+/=?^_`{|}~-]+(?:\\.[a-z0-9!#$%&'*+/=?^_`{|}~-]+)*@(?:[a-z0-9](?:[a-z0-9-]*[a-z0-9])?\\.)+[a-z0-9](?:[a-z0-9-]*[a-z0-9])?"))
+            if (!Regex.IsMatch(((Entry) sender).Text.Trim().ToLower(), "^[a-z0-9!#$%&'*+/=?^_`{|}~-]+(?:\\.[a-z0-9!#$%&'*+/=?^_`{|}~-]+)*@(?:[a-z0-9](?:[a-z0-9-]*[a-z0-9])?\\.)+[a-z0-9](?:[a-z0-9-]*[a-z0-9])?$"))
             {
                 lblInvalidEmail.IsVisible = true;
                 return;

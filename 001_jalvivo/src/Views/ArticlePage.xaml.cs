@@ -162,6 +162,8 @@ namespace jalvivo.Views
                         videoPlayer.IsEnabled = false;
                         WebView.IsVisible = true;
                         WebView.IsEnabled = true;
+                        // A link page loads in place, so the article's link handler comes off first.
+                        WebView.Navigating -= WebViewOnNavigating;
                         WebView.Source = new UrlWebViewSource { Url = vm.SelectedArticle.Link };
                     }
 

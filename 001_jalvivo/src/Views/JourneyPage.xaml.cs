@@ -81,7 +81,8 @@ namespace jalvivo.Views
                 if (distDeg > 15)
                     detectTouchAmount = 0.5;
                 // If the tap misses every route by more than the tolerance, the widths reset above
-                // still stand, so every line is back to normal and no popup shows.
+                // still stand, so every line is back to normal, no popup shows and nothing stays
+                // selected.
                 if (closestRoute.Item2 < detectTouchAmount)
                 {
                     // Tapping the route that is already highlighted toggles it off, so a second
@@ -103,6 +104,8 @@ namespace jalvivo.Views
                             .M); //if the user has touched the route between our mininum detection then we show a popup warning why the section was highlighted
                     }
                 }
+                else
+                    _selectedPolyline = null;
             }
             catch (Exception err)
             {

@@ -207,7 +207,7 @@ namespace jalvivo.Views
                     lineSeries.YAxis = yAxis;
                     var dataTemplate = (DataTemplate)this.Resources["toolTipTemplate"];
                     stackedColumnSeries.ToolTipTemplate = dataTemplate;
-                    MileageData.Last();
+                    MileageData.LastOrDefault();
                     stackedColumnSeries.Series.Add(stackeSeries);
                     var itemToolTipLayer = new ItemToolTipLayer();
                     HistoryDataChart.Series.Add(itemToolTipLayer);

@@ -111,8 +111,8 @@ namespace jalvivo.Views.Controls
                 {
                     e.Cancel = true;
                     // Whatever getImage() returns is stored as the image and reused on later
-                    // views. Any exception here is swallowed, which leaves the loading indicator
-                    // showing.
+                    // views. A failure is reported and the loading indicator hidden, leaving the
+                    // live map in view.
                     var base64Image = await WebView.EvaluateJavaScriptAsync("getImage()");
                     JourneyImage = new JourneyImage
                     {
@@ -123,7 +123,7 @@ namespace jalvivo.Views.Controls
                     };
                     // The Id joins the journey id and the part index, so there is one stored
                     // picture per part.
-                    App.Database.SaveJourneyImage(JourneyImage);
+                    await App.Database.SaveJourneyImage(JourneyImage);
                     
                     //set image
                     PartImageView.BindingContext = JourneyImage;
@@ -132,8 +132,10 @@ namespace jalvivo.Views.Controls
                     webActivity.IsVisible = false;
 
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    Crashes.TrackError(ex);
+                    webActivity.IsVisible = false;
                 }
 
             }

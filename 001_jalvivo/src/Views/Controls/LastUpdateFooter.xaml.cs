@@ -8,7 +8,7 @@ namespace jalvivo.Views.Controls
     public partial class LastUpdateFooter : ContentView
     {
         public static readonly BindableProperty DataTimeProperty =
-            BindableProperty.Create(nameof(DataTime), typeof(DateTime), typeof(string), null, BindingMode.OneWay);
+            BindableProperty.Create(nameof(DataTime), typeof(DateTime), typeof(LastUpdateFooter), null, BindingMode.OneWay);
 
         public DateTime DataTime {
             get { return (DateTime)GetValue(DataTimeProperty); }
@@ -16,7 +16,7 @@ namespace jalvivo.Views.Controls
         }
 
         public static readonly BindableProperty DataTimeTicksProperty =
-            BindableProperty.Create(nameof(DataTimeTicks), typeof(string), typeof(string), null, BindingMode.OneWay);
+            BindableProperty.Create(nameof(DataTimeTicks), typeof(string), typeof(LastUpdateFooter), null, BindingMode.OneWay);
 
         public string DataTimeTicks {
             get { return (string)GetValue(DataTimeTicksProperty); }
