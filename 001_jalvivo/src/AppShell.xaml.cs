@@ -273,6 +273,8 @@ namespace jalvivo
         protected override void OnAppearing()
         {
             base.OnAppearing();
+            // One subscription however often the shell appears.
+            MessagingCenter.Unsubscribe<object, string>(this, "NotificationRecieved");
             MessagingCenter.Subscribe<object, string>(this, "NotificationRecieved", onMessageReceived);
             RequestPushToken();
         }

@@ -111,9 +111,9 @@ namespace jalvivo.Services
         public async Task<bool> RemoveFriend(Friend friend)
         {
             var query = "api/mobileappv2/removefriend?itxAppId={0}&surname={1}&mobile={2}";
-            // Surname and mobile number are trimmed and put into the query unescaped. A null value
+            // Surname and mobile number are trimmed and escaped for the query. A null value
             // throws before any call is made.
-            var APICallURL = string.Format(query, App.User.Token, friend.Surname.Trim(), friend.MobileNumber.Trim());
+            var APICallURL = string.Format(query, App.User.Token, Uri.EscapeDataString(friend.Surname.Trim()), Uri.EscapeDataString(friend.MobileNumber.Trim()));
             var apiResponse = await this.APICall(APICallURL, "removefriend");
 
             if (apiResponse.ResponseCode == "200")
@@ -133,7 +133,7 @@ namespace jalvivo.Services
             ReferAFriendResponse ret = new ReferAFriendResponse();
 
             var query = "api/mobileappv2/referfriend?itxAppId={0}&surname={1}&mobile={2}&firstName={3}&isLearner={4}&isExisting={5}";
-            var APICallURL = string.Format(query, App.User.Token, friend.Surname.Trim(), friend.MobileNumber.Trim(), friend.FirstName.Trim(), friend.IsLearner, friend.IsExisting);
+            var APICallURL = string.Format(query, App.User.Token, Uri.EscapeDataString(friend.Surname.Trim()), Uri.EscapeDataString(friend.MobileNumber.Trim()), Uri.EscapeDataString(friend.FirstName.Trim()), friend.IsLearner, friend.IsExisting);
             var apiResponse = await this.APICall(APICallURL, "referfriend");
 
             if (apiResponse.ResponseCode == "200")

@@ -118,8 +118,8 @@ namespace jalvivo.Services
         public async Task<bool> SignTerms(string termsName, string termsVersion)
         {
 
-            // signedDate carries only the time of day (HH:mm:ss), not the date.
-            var resource = string.Format("api/mobileappv2/sign?itxAppId={0}&termsName={1}&termsVersion={2}&signedDate={3}", App.User.Token, termsName, termsVersion, DateTime.Now.ToString("HH:mm:ss"));
+            // signedDate carries the date and the time of day (yyyy-MM-ddTHH:mm:ss).
+            var resource = string.Format("api/mobileappv2/sign?itxAppId={0}&termsName={1}&termsVersion={2}&signedDate={3}", App.User.Token, termsName, termsVersion, DateTime.Now.ToString("yyyy-MM-ddTHH:mm:ss"));
 
             var apiResponse = await APICall(resource, "sign");
 

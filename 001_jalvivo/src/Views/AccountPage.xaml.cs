@@ -257,7 +257,9 @@ namespace jalvivo.Views
                     }
                     else
                     {
-                        invalidUser.IsVisible = true;
+                        // A response code of "1" means no connection, as on the Confirm button.
+                        invalidUser.IsVisible = response.ResponseCode != "1";
+                        noConnection.IsVisible = response.ResponseCode == "1";
                     }
                 }
 
