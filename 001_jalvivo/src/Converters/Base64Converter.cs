@@ -24,7 +24,7 @@ namespace jalvivo.Converters
 
             // A data URI such as "data:image/png;base64,..." loses everything before the comma.
             // Plain base64 has no comma and is decoded whole.
-            string[] imageString = ((string)stringValue).Split(',');
+            string[] imageString = stringValue.Split(',');
             if (imageString.Length > 1)
                 stringValue = imageString[1];               // Passed back with metadata at the beginning, need to drop that
    

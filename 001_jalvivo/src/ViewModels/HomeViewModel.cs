@@ -156,9 +156,9 @@ namespace jalvivo.ViewModels
             {
                 PushEnabled = DependencyService.Get<INotificationCheckerService>().registeredForNotifications();
             }
-            catch (Exception onr)
+            catch (Exception ex)
             {
-                Crashes.TrackError(onr);
+                Crashes.TrackError(ex);
                 // If the notification check fails, push is treated as enabled, so the
                 // refer-a-friend panel still depends only on qualification.
                 PushEnabled = true;
@@ -175,9 +175,9 @@ namespace jalvivo.ViewModels
                     ShowRaf = true;
                 }
             }
-            catch (Exception erf)
+            catch (Exception ex)
             {
-                Crashes.TrackError(erf);
+                Crashes.TrackError(ex);
             }
 
             try

@@ -142,8 +142,8 @@ namespace jalvivo.ViewModels
                     // has no effect; e.g. i = 1 gives yesterday labelled "dd/MM".
                     var date = DateTime.Now.AddDays(i * -1);
 
-                    var jtt = jc.Where(x => x.Start.Day == date.Day && x.Start.Month == date.Month && x.Start.Year == date.Year).Count();
-                    ChartJourneys.Add(new JourneyChartEntry() {Name = date.ToString("dd/MM"), Count = jtt});
+                    var journeysOnDate = jc.Where(x => x.Start.Day == date.Day && x.Start.Month == date.Month && x.Start.Year == date.Year).Count();
+                    ChartJourneys.Add(new JourneyChartEntry() {Name = date.ToString("dd/MM"), Count = journeysOnDate});
                 }
 
                 GroupedJourneys = new ObservableCollection<Grouping<string, Journey>>(jg);

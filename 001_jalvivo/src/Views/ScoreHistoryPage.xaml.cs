@@ -106,28 +106,28 @@ namespace jalvivo.Views
                 if (vm.Scores.Count > 0)
                 {
 
-                    IOrderedEnumerable<jalvivo.Models.Score> zeykaz = null;
+                    IOrderedEnumerable<jalvivo.Models.Score> scoresToChart = null;
 
                     if (days == 365)
                     {
                         // Take counts score entries, not calendar days. The newest 365 entries are
                         // taken, then re-sorted oldest first so the chart runs left to right.
-                        zeykaz = vm.Scores.OrderByDescending(s => s.ScoreDate).Take(days).OrderBy(s => s.ScoreDate);
+                        scoresToChart = vm.Scores.OrderByDescending(s => s.ScoreDate).Take(days).OrderBy(s => s.ScoreDate);
                     }
                     else if (days == 30)
                     {
                         var selectedDate = pckMonths.SelectedItem as ChartMonth;
                         // From the 1st of the month at midnight up to, not including, the next month's 1st.
-                        zeykaz = vm.Scores.Where(s => s.ScoreDate >= selectedDate.StartDate && s.ScoreDate < selectedDate.EndDate).OrderBy(s => s.ScoreDate);
+                        scoresToChart = vm.Scores.Where(s => s.ScoreDate >= selectedDate.StartDate && s.ScoreDate < selectedDate.EndDate).OrderBy(s => s.ScoreDate);
                     }
                     else
                     {
                         // Week scope: the newest 7 entries, re-sorted oldest first.
-                        zeykaz = vm.Scores.OrderByDescending(s => s.ScoreDate).Take(days).OrderBy(s => s.ScoreDate);
+                        scoresToChart = vm.Scores.OrderByDescending(s => s.ScoreDate).Take(days).OrderBy(s => s.ScoreDate);
                     }
                     
 
-                    foreach (var score in zeykaz)
+                    foreach (var score in scoresToChart)
                     {
                         // Entries with a zero premium are never charted.
                         if (score.CurrentPremium != 0)
